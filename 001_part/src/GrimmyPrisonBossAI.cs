@@ -37,6 +37,11 @@ public class GrimmyPrisonBossAI : MonoBehaviour {
 		target = null;
 	}
 
+	// A thrown fish draws the shark away from the player.
+	public void FishWasThrown(Transform fish) {
+		target = fish;
+	}
+
 	public void Slash() {
 		animation.CrossFade("idle2");
 	}

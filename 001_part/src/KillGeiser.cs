@@ -35,9 +35,8 @@ public class KillGeiser : MonoBehaviour {
 	}
 	
 	public void OnTriggerEnter() {
-		// Finds the first object named "Geiser" in the scene, which is not necessarily the sibling
-		// used by StopGeiser.
-		GameObject geiser = GameObject.Find("Geiser");
+		// Its own sibling, as StopGeiser uses.
+		GameObject geiser = this.transform.parent.Find("Geiser").gameObject;
 		geiser.particleSystem.loop = false;
 		geiser.collider.isTrigger = true;
 		geiser.transform.Find("EnemyGeiser").active = false;

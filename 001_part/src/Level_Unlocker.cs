@@ -140,7 +140,7 @@ public class Level_Unlocker : MonoBehaviour {
 	public void ForceTrigger() {
 		// Runs the victory sequence directly without a physical trigger. The player must be tagged
 		// "Player".
-		StartCoroutine(OnTriggerEnter1(GameObject.FindGameObjectWithTag("Player").collider));
+		StartCoroutine(OnTriggerEnter(GameObject.FindGameObjectWithTag("Player").collider));
 	}
 	
 	public void OnEnable() {
@@ -160,13 +160,13 @@ public class Level_Unlocker : MonoBehaviour {
 		AdMobAndroid.displayInterstital();
 	} 
 
-	public IEnumerator OnTriggerEnter1(Collider other) {
+	public IEnumerator OnTriggerEnter(Collider other) {
 		if (other.tag == "Player") {
 			//Star01
 			GameObject Star01 = GameObject.Find("Star01");
 			//Star02
 			GameObject Star02 = GameObject.Find("Star02");
-			GUIController theController = (GUIController)gameObject.GetComponent(typeof(GUIController));
+			GUIController theController = (GUIController)GameObject.Find("GUIController").GetComponent(typeof(GUIController));
 			int crownScore = theController.score;
 			
 			bool completeWithoutDying = false;
@@ -236,7 +236,7 @@ public class Level_Unlocker : MonoBehaviour {
 				// disable player movement
 				GameObject Player = GameObject.FindGameObjectWithTag("Player");
 				ThirdPersonController PlayerController = (ThirdPersonController)Player.GetComponent(typeof(ThirdPersonController));
-				PlayerController.canControl = false;
+				PlayerController.isControllable = false;
 				
 				// The player is frozen for 2 s before the victory screen slides in.
 				yield return new WaitForSeconds(2.0f);
@@ -250,10 +250,8 @@ public class Level_Unlocker : MonoBehaviour {
 				GameObject.Find("TouchFeedback").SetActive(false);
 				yield return new WaitForSeconds(0.5f);
 				int tally;
-				// The loop runs score + 1 times. TallyUpCrowns cancels only Invoke-based calls, so
-				// the count goes past the score for any score above 0. For example, a score of 5
-				// ends showing 6.
-				for (tally = 0; tally <= theController.score; tally++) {
+				// One tick a crown, so a score of 5 ends showing 5.
+				for (tally = 0; tally < theController.score; tally++) {
 					TallyUpCrowns();
 					yield return new WaitForSeconds(0.01f);
 				}

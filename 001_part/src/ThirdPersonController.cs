@@ -102,7 +102,7 @@ public class ThirdPersonController : MonoBehaviour {
 	private float lastGroundedTime = 0.0f;
 	
 	
-	private bool isControllable = true;
+	public bool isControllable = true;
 	
 	public bool runningFwdButtonPressed = false;
 	public bool runningBwdButtonPressed = false;
@@ -214,8 +214,7 @@ public class ThirdPersonController : MonoBehaviour {
 			yield break;
 		}
 		ladderLock = true;
-		// Normal clip references are saved, but the end of the coroutine restores clips by name
-		// and sets gravity to 30 instead of the saved value.
+		// Normal clip references and gravity are saved and restored at the end of the climb.
 		AnimationClip normalidle = idleAnimation;
 		AnimationClip normaljump = jumpPoseAnimation;
 		float normalgravity = gravity;
@@ -244,19 +243,17 @@ public class ThirdPersonController : MonoBehaviour {
 			_animation[jumpPoseAnimation.name].speed = 0;
 			ladderLock = false;
 		}
-		idleAnimation = animation["idle"].clip;
-		jumpPoseAnimation = animation["jump"].clip;
-		gravity = 30;
+		idleAnimation = normalidle;
+		jumpPoseAnimation = normaljump;
+		gravity = normalgravity;
 		shouldMove = true;
 	}
 	
 	public virtual void EnableInfinite ()
 	{
-		// Checks for the jump pad but disables the move pad.
-		if(GameObject.Find("Joysticks/Jump") != null) GameObject.Find("Joysticks/Move").SendMessage("DisableControls");
+		if(GameObject.Find("Joysticks/Move") != null) GameObject.Find("Joysticks/Move").SendMessage("DisableControls");
 		startTime = Time.time;
-		// moveTouchPad is never assigned in Awake, so EnableInfinite depends on it being set
-		// before this call.
+		moveTouchPad = (EasyMobileJoystick) GameObject.Find("Joysticks/Move").GetComponent("EasyMobileJoystick");
 		moveTouchPad.position.x = 0.5f;
 		scoreDistance = (UILabel) GameObject.Find("DistanceScore").GetComponent("UILabel");
 		infiniteMode = true;

@@ -17,6 +17,9 @@ public class StoreManager : MonoBehaviour {
 	
 	private WWW getStorePricingWWW;
 	
+	//where the price list is fetched from
+	public string priceListURL = "http://prices.example/50waystosurvive/IAP-PriceList.txt";
+	
 	// Use this for initialization
 	void Start () 
 	{		
@@ -87,7 +90,7 @@ public class StoreManager : MonoBehaviour {
 	public IEnumerator getStorePricing()
 	{
 		Debug.Log("Getting store prices");
-		getStorePricingWWW = new WWW("http://prices.example/50waystosurvive/IAP-PriceList.txt");
+		getStorePricingWWW = new WWW(priceListURL);
 		yield return getStorePricingWWW;
 		
 		if(!string.IsNullOrEmpty(getStorePricingWWW.error) )
