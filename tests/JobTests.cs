@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -246,10 +245,10 @@ public class JobTests : Play
 	{
 		Scene.Build("Level13");
 		Animation lion = Find("Lions/Lion").animation;
-		foreach (string clip in new[] { "run", "sleep", "attack", "idle" })
+		foreach (string[] message in new[] { new[] { "Running", "run" }, new[] { "Sleep", "sleep" }, new[] { "Attack", "attack" }, new[] { "Idle", "idle" } })
 		{
-			Run("Lions Animation" + new Dictionary<string, string> { { "run", "Running" }, { "sleep", "Sleep" }, { "attack", "Attack" }, { "idle", "Idle" } }[clip]);
-			Assert.True(lion.IsPlaying(clip));
+			Run("Lions Animation" + message[0]);
+			Assert.True(lion.IsPlaying(message[1]));
 		}
 		lion.Stop();
 		Run("Lions AnimationIdle");
