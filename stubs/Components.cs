@@ -13,8 +13,6 @@ namespace UnityEngine
 		public Quaternion rotation = Quaternion.identity;
 		public Vector3 localScale = Vector3.one;
 
-		internal override Component Copy (GameObject owner) { return owner.transform; }
-
 		public Vector3 position
 		{
 			get { return parent == null ? localPosition : parent.position + localPosition; }

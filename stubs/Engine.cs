@@ -30,9 +30,10 @@ namespace UnityEngine
 			return original is GameObject ? copy : copy.components[source.components.IndexOf((Component) original)];
 		}
 
+		// The scripts destroy whole objects only.
 		public static void Destroy (Object obj)
 		{
-			GameObject go = obj as GameObject ?? ((Component) obj).gameObject;
+			GameObject go = (GameObject) obj;
 			if (!go) return;
 			if (go.activeInHierarchy) go.Notify(false);
 			go.Kill();
