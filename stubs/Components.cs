@@ -93,10 +93,11 @@ namespace UnityEngine
 		public AudioClip clip;
 		public bool isPlaying { get; private set; }
 
-		public void Play () { isPlaying = true; Debug.Log("Sound: " + (clip ? clip.name : "") + " (" + name + ")"); }
+		public void Play () { isPlaying = true; Say(clip, "(" + name + ")"); }
 		public void Stop () { isPlaying = false; }
-		public void PlayOneShot (AudioClip clip) { Debug.Log("Sound: " + (clip ? clip.name : "") + " (" + name + ")"); }
-		public static void PlayClipAtPoint (AudioClip clip, Vector3 position) { Debug.Log("Sound: " + (clip ? clip.name : "") + " at " + position); }
+		public void PlayOneShot (AudioClip clip) { Say(clip, "(" + name + ")"); }
+		public static void PlayClipAtPoint (AudioClip clip, Vector3 position) { Say(clip, "at " + position); }
+		static void Say (AudioClip clip, string where) { Debug.Log("Sound: " + (clip ? clip.name : "") + " " + where); }
 	}
 
 	public class Camera : Behaviour

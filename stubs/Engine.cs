@@ -72,11 +72,7 @@ namespace UnityEngine
 		// Awake (the first time) and OnEnable, or OnDisable, through this object and its active children.
 		internal void Notify (bool on)
 		{
-			foreach (Component c in components.ToArray())
-			{
-				if (on && !c.awake) { c.awake = true; Engine.Call(c, "Awake"); }
-				if (!(c is Behaviour) || ((Behaviour) c).enabled) Engine.Call(c, on ? "OnEnable" : "OnDisable");
-			}
+			foreach (Component c in components.ToArray()) c.Notify(on);
 			foreach (Transform child in transform.children.ToArray())
 				if (child.gameObject.activeSelf) child.gameObject.Notify(on);
 		}
@@ -108,7 +104,7 @@ namespace UnityEngine
 			Component c = (Component) Activator.CreateInstance(type, true);
 			c.gameObject = this;
 			components.Add(c);
-			if (activeInHierarchy && !Engine.loading) { c.awake = true; Engine.Call(c, "Awake"); Engine.Call(c, "OnEnable"); }
+			if (activeInHierarchy && !Engine.loading) c.Notify(true);
 			return c;
 		}
 		public T AddComponent<T> () where T : Component { return (T) AddComponent(typeof(T)); }
@@ -149,6 +145,12 @@ namespace UnityEngine
 	{
 		public GameObject gameObject;
 		internal bool awake;
+
+		internal void Notify (bool on)
+		{
+			if (on && !awake) { awake = true; Engine.Call(this, "Awake"); }
+			if (!(this is Behaviour) || ((Behaviour) this).enabled) Engine.Call(this, on ? "OnEnable" : "OnDisable");
+		}
 
 		internal virtual Component Copy (GameObject owner)
 		{
