@@ -76,6 +76,11 @@ public class JobTests : Play
 		Assert.Equal(2, Player.walkSpeed);
 		Assert.True(Find("Player").animation.IsPlaying("teeter"));
 		Assert.Contains("A2", Get<Level_Unlocker>("LevelComplete").achievementsEarned.ToArray());
+
+		// Holding the jump pad underwater while still tilts the swimmer and keeps his facing.
+		Player.isUnderwater = true;
+		Run("Player StartMovingRight", "wait 0.5", "Player StopMoving", "touch Jump", "wait 0.5");
+		Assert.Equal(90, Find("Player").transform.localEulerAngles.y, 1);
 	}
 
 	[Fact]
@@ -200,6 +205,8 @@ public class JobTests : Play
 	public void J12_KeyIsPickedUpOnce ()
 	{
 		Scene.Build("Level13");
+		UnityEngine.Object.Instantiate(Find("Key"), new Vector3(20, 1, 0), Quaternion.identity);
+		Run("wait 0.1");
 		Assert.Equal("0", Text("KeysMeter"));
 		Run("Key OnTriggerEnter Player", "Key OnTriggerEnter Player");
 		Assert.Equal("1", Text("KeysMeter"));
@@ -207,6 +214,8 @@ public class JobTests : Play
 		Assert.False(Find("Key").renderer.enabled);
 		Assert.False(Find("Key").transform.Find("Point light").light.enabled);
 		Assert.True(Find("Key").audio.isPlaying);
+		Run("Key(Clone) OnTriggerEnter Player");
+		Assert.Equal("2", Text("KeysMeter"));
 	}
 
 	[Fact]

@@ -28,6 +28,23 @@ public class RuleTests : Play
 		Assert.NotNull(back.Find("ScubaTank(Clone)"));
 		Assert.NotNull(back.Find("AirBubbles(Clone)"));
 
+		// A rig without Spine1 takes the tank on the right hand; a scene without the powerups still starts.
+		PlayerPrefs.SetInt("DeathsSinceVictory", 2);
+		Scene.Build("Level40");
+		Run("wait 0.6", "GUINotification ClearAllNotifications");
+		Object.Destroy(Find("Powerups"));
+		GameObject bone = Find("Player").transform.Find("Bip01/Bip01 Pelvis/Bip01 Spine").gameObject;
+		Object.Destroy(bone.transform.Find("Bip01 Spine1").gameObject);
+		foreach (string name in new[] { "Bip01 Neck", "Bip01 R Clavicle", "Bip01 R UpperArm", "Bip01 R Forearm", "Bip01 R Hand" })
+		{
+			GameObject child = new GameObject(name);
+			child.transform.parent = bone.transform;
+			bone = child;
+		}
+		Run("Init Start", "wait 0.6");
+		Assert.NotNull(bone.transform.Find("ScubaTank(Clone)"));
+		Assert.Equal("Any Fin is Possible\n Level 4", Text("GUINotification"));
+
 		PlayerPrefs.SetString("PlayerSelection", "Mermaid");
 		Scene.Build("Level40");
 		Assert.Null(Find("ScubaTank(Clone)"));

@@ -35,6 +35,7 @@ public class GrimmyPrisonBossAI : MonoBehaviour {
 
 	public void DisableAI() {
 		target = null;
+		CancelInvoke();
 	}
 
 	// A thrown fish draws the shark away from the player.

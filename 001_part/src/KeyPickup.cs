@@ -27,8 +27,8 @@ public class KeyPickup : MonoBehaviour {
         	renderer.enabled = false;
 		
 			PlayerPrefs.SetInt("InvKeys", PlayerPrefs.GetInt("InvKeys") + 1);
-			numberOfKeys++;
-			KeysMeter.text = numberOfKeys.ToString();
+			numberOfKeys = PlayerPrefs.GetInt("InvKeys");
+			if (KeysMeter) KeysMeter.text = numberOfKeys.ToString();
 			gameObject.transform.Find("Point light").light.enabled = false;
 		}
 	}

@@ -22,7 +22,7 @@ public class LevelInit : MonoBehaviour {
 		int Deaths = PlayerPrefs.GetInt("DeathsSinceVictory", 0);
 		// After more than one death since the last victory, the powerup background animates. After
 		// more than ten, the powerup menu is opened and the counter is reset.
-		if (Deaths > 1) {
+		if (Deaths > 1 && GameObject.Find("Powerups/Background") != null) {
 			GameObject.Find("Powerups/Background").animation.Play();
 		}
 		
@@ -39,7 +39,7 @@ public class LevelInit : MonoBehaviour {
 			Transform playerBack = thePlayer.Find("Bip01/Bip01 Pelvis/Bip01 Spine/Bip01 Spine1");
 			// Falls back to the right hand bone when the player rig has no Spine1 bone at the
 			// first path.
-			if (!playerBack) playerBack = thePlayer.Find("Bip01/Bip01 Pelvis/Bip01 Spine/Bip01 Spine1/Bip01 Neck/Bip01 R Clavicle/Bip01 R UpperArm/Bip01 R Forearm/Bip01 R Hand");
+			if (!playerBack) playerBack = thePlayer.Find("Bip01/Bip01 Pelvis/Bip01 Spine/Bip01 Neck/Bip01 R Clavicle/Bip01 R UpperArm/Bip01 R Forearm/Bip01 R Hand");
 			
 			Transform scubaOnBack = null;
 			scubaOnBack = Instantiate(scubaTank, playerBack.transform.position, new Quaternion(0, 90, 0, 0)) as Transform;

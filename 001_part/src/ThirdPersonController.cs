@@ -321,7 +321,7 @@ public class ThirdPersonController : MonoBehaviour {
 				}
 				xRotateTo = -30;		
 				if ((runningSpeed == 0) && shouldMove == isTrue)
-				transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.Euler(new Vector3(-50, transform.rotation.y, 0)), 6);
+				transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.Euler(new Vector3(-50, transform.rotation.eulerAngles.y, 0)), 6);
 			}
 			else
 			{
