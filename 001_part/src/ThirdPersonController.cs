@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using System.Collections;
 using Holoville.HOTween;
@@ -142,8 +141,8 @@ public class ThirdPersonController : MonoBehaviour {
 	
 	private bool isDeathGUIDisplayed = false;
 	
-	private UnityEngine.GameObject GUIMeter;
-	private UnityEngine.GameObject GUIPowerups;
+	private GameObject GUIMeter;
+	private GameObject GUIPowerups;
 	
 	private AnimationClip tempIdle;
 	private AnimationClip tempWalk;
@@ -198,18 +197,17 @@ public class ThirdPersonController : MonoBehaviour {
 	
 	public virtual IEnumerator ClimbLadder (string direction)
 	{
-		bool isTrue = true;
 		// Touching a ladder going down during a jump only locks the ladder for a second, with no
 		// climb.
-		if (jumping == isTrue && direction == "down")
+		if (jumping && direction == "down")
 		{
 			ladderLock = true;
-			yield return new WaitForSeconds((float) 1);
+			yield return new WaitForSeconds(1);
 			ladderLock = false;
 			yield break;
 		}
 		// ladderLock keeps overlapping ladder triggers from starting a second climb.
-		if (ladderLock == isTrue)
+		if (ladderLock)
 		{
 			yield break;
 		}
@@ -220,14 +218,14 @@ public class ThirdPersonController : MonoBehaviour {
 		float normalgravity = gravity;
 		idleAnimation = ladderClimbAnimation;
 		jumpPoseAnimation = ladderClimbAnimation;
-		_animation[idleAnimation.name].speed = (float) 1;
-		_animation[jumpPoseAnimation.name].speed = (float) 1;
+		_animation[idleAnimation.name].speed = 1;
+		_animation[jumpPoseAnimation.name].speed = 1;
 		gravity = 5;
-		transform.localEulerAngles = new Vector3((float) 0, (float) 0, (float) 0);
+		transform.localEulerAngles = Vector3.zero;
 		shouldMove = false;
 		if (direction == "down")
 		{
-			yield return new WaitForSeconds((float) 1);
+			yield return new WaitForSeconds(1);
 			ladderLock = false;
 		}
 		else
@@ -235,7 +233,7 @@ public class ThirdPersonController : MonoBehaviour {
 			verticalSpeed = 0;
 			// Climbing up tweens the player 3 units up over one second, matching the wait below.
 			HOTween.To(transform, 1.0f, "localPosition", new Vector3(transform.localPosition.x, transform.localPosition.y + 3.0f, transform.localPosition.z));
-			yield return new WaitForSeconds((float) 1);
+			yield return new WaitForSeconds(1);
 			sittingAtTopOfLadder = true;
 			// At the top the climb clip is frozen; Update then stalls all movement until a run
 			// press moves the player off.
@@ -276,18 +274,17 @@ public class ThirdPersonController : MonoBehaviour {
 
 	public virtual void UpdateSmoothedMovementDirection ()
 	{
-		bool isTrue = true;
 		Transform cameraTransform = Camera.main.transform;
 		bool grounded = IsGrounded();
 
 		// Releasing the jump pad after holding it re-arms the next jump; underwater it also zeroes
 		// upward speed, because CalculateJumpVerticalSpeed(0) is sqrt(0) = 0.
-		if(jumpTouchPad.IsFingerDown() == false && wasJumpingLastFrame == isTrue)
+		if(jumpTouchPad.IsFingerDown() == false && wasJumpingLastFrame)
 		{
 			quitJumping = true;
 			wasJumpingLastFrame = false;
-			if (isUnderwater == isTrue)
-			verticalSpeed = CalculateJumpVerticalSpeed((float) 0);
+			if (isUnderwater)
+			verticalSpeed = CalculateJumpVerticalSpeed(0);
 		}
 		
 		// quitJumping stays false from the press until the finger lifts, so holding the pad starts
@@ -308,7 +305,7 @@ public class ThirdPersonController : MonoBehaviour {
 		
 		if (jumpTouchPad.IsFingerDown())
 		{
-			if (isUnderwater == isTrue)
+			if (isUnderwater)
 			{
 				// Underwater the height climbs 0.02 per step with no cap, so a held pad keeps
 				// lifting the swimmer.
@@ -320,7 +317,7 @@ public class ThirdPersonController : MonoBehaviour {
 					lastJumpIncreaseTime = Time.time;
 				}
 				xRotateTo = -30;		
-				if ((runningSpeed == 0) && shouldMove == isTrue)
+				if ((runningSpeed == 0) && shouldMove)
 				transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.Euler(new Vector3(-50, transform.rotation.eulerAngles.y, 0)), 6);
 			}
 			else
@@ -328,7 +325,7 @@ public class ThirdPersonController : MonoBehaviour {
 				// Holding raises the height by 0.15 at most every 0.02 s while it is at or below
 				// 1.8, so it can reach about 1.95; each step also re-launches the upward speed
 				// from the current height, so holding keeps pushing up.
-				if (jumping == isTrue && quitJumping == false)
+				if (jumping && quitJumping == false)
 				{
 					if ((Time.time - lastJumpIncreaseTime) > 0.02f && jumpHeight <= 1.8f)
 					{
@@ -345,7 +342,7 @@ public class ThirdPersonController : MonoBehaviour {
 		{
 			xRotateTo = 0;
 		}
-		if (infiniteMode == isTrue)
+		if (infiniteMode)
 		{		
 		// Distance score is 15 feet per second since EnableInfinite; the f0 format then Parse
 		// drops the fraction, e.g. 12.4 s gives 186 FT.
@@ -366,7 +363,6 @@ public class ThirdPersonController : MonoBehaviour {
 
 		float v = 0;
 		float h = 0;
-		float _holdAxis = Input.GetAxisRaw ("Horizontal");
 		
 		// Direction flags change only on a new press or reversal, and changeDirectionTime marks it
 		// so speed can ramp in the first half second.
@@ -407,18 +403,18 @@ public class ThirdPersonController : MonoBehaviour {
 					transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.Euler(new Vector3(xRotateTo, 260, 0)), 5);
 					v = -1;
 				}
-				else if (jumping == isTrue && directionAtJumpBegin == 1 && isSpringJump == false)
+				else if (jumping && directionAtJumpBegin == 1 && isSpringJump == false)
 				{
 					v/=3.5f;
 					v+=0.4f;
 					transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.Euler(new Vector3(0, 260, 0)), 3);
 				}
-				else if (jumping == isTrue && directionAtJumpBegin == 0 && isSpringJump == false)
+				else if (jumping && directionAtJumpBegin == 0 && isSpringJump == false)
 				{
 					v/=2;
 					transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.Euler(new Vector3(0, 260, 0)), 3);
 				}
-				else if (jumping == isTrue && isSpringJump == isTrue)
+				else if (jumping && isSpringJump)
 				{
 					v/=1.5f;
 					transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.Euler(new Vector3(0, 260, 0)), 10);
@@ -439,18 +435,18 @@ public class ThirdPersonController : MonoBehaviour {
 					transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.Euler(new Vector3(xRotateTo, 90, 0)), 5);
 					v = 1;
 				}
-				else if (jumping == isTrue && directionAtJumpBegin == -1 && isSpringJump == false)
+				else if (jumping && directionAtJumpBegin == -1 && isSpringJump == false)
 				{
 					v/=3.5f;
 					v+=-0.4f;
 					transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.Euler(new Vector3(0, 90, 0)), 3);
 				}
-				else if (jumping == isTrue && directionAtJumpBegin == 0 && isSpringJump == false)
+				else if (jumping && directionAtJumpBegin == 0 && isSpringJump == false)
 				{
 					v/=2;
 					transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.Euler(new Vector3(0, 90, 0)), 3);
 				}
-				else if (jumping == isTrue && isSpringJump == isTrue)
+				else if (jumping && isSpringJump)
 				{
 					v/=1.5f;
 					transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.Euler(new Vector3(0, 90, 0)), 10);
@@ -489,19 +485,19 @@ public class ThirdPersonController : MonoBehaviour {
 		float targetSpeed = Mathf.Min(movement.magnitude, 1.0f);
 		// The state is recomputed every frame only while shouldMove, so death, ladder and victory
 		// states set elsewhere are not overwritten.
-		if (shouldMove == isTrue)	
+		if (shouldMove)	
 		_characterState = CharacterState.Idle;
 
 		// Pick speed modifier
 		if (Input.GetKey(KeyCode.LeftShift) | Input.GetKey(KeyCode.RightShift))
 		{
 			targetSpeed *= runSpeed;
-			if (shouldMove == isTrue) _characterState = CharacterState.Running;
+			if (shouldMove) _characterState = CharacterState.Running;
 		}
 		else
 		{
 			targetSpeed *= walkSpeed;
-			if (shouldMove == isTrue)
+			if (shouldMove)
 			{
 			// Touch input never holds shift, so on touch the run state comes from |v| above 0.35
 			// while speed stays at walkSpeed.
@@ -512,7 +508,7 @@ public class ThirdPersonController : MonoBehaviour {
 			}
 		}
 
-		if (grounded == false && jumping == isTrue && shouldMove == isTrue)
+		if (grounded == false && jumping && shouldMove)
 			_characterState = CharacterState.Jumping;
 
 		// Smooth the speed based on the current target direction
@@ -583,7 +579,6 @@ public class ThirdPersonController : MonoBehaviour {
 	
 	public virtual void DidJump ()
 	{
-		bool isTrue = true;
 		jumping = true;
 		jumpingReachedApex = false;
 		lastJumpTime = Time.time;
@@ -599,11 +594,11 @@ public class ThirdPersonController : MonoBehaviour {
 			directionAtJumpBegin = 1;
 		else
 			directionAtJumpBegin = 0;
-		if (shouldMove == isTrue)
+		if (shouldMove)
 		_characterState = CharacterState.Jumping;
 	}
 
-	public virtual void MyFingerGestures_OnTap (int finderIndex, Vector2 fingerPos)
+	public virtual void MyFingerGestures_OnTap (int fingerIndex, Vector2 fingerPos)
 	{
 		Jump();
 	}
@@ -614,11 +609,10 @@ public class ThirdPersonController : MonoBehaviour {
 	/// </summary>
 	public virtual void Jump ()
 	{
-		bool isTrue = true;
-		if (shouldMove == isTrue)
+		if (shouldMove)
 		{
 			lastJumpButtonTime = Time.time;
-			if (isOnMovingPlatform == isTrue)
+			if (isOnMovingPlatform)
 			{
 				transform.parent = null;
 				isOnMovingPlatform = false;
@@ -687,9 +681,8 @@ public class ThirdPersonController : MonoBehaviour {
 
 	public virtual void Injury (int severity)
 	{
-		bool isTrue = true;
 		// Invincibility ignores damage entirely, including the hit flash.
-		if (isInvincible == isTrue)
+		if (isInvincible)
 		return;
 		GameObject.Find("GUIController").SendMessage("FlashWhenHit");
 		UILabel healthMeterText;
@@ -735,13 +728,12 @@ public class ThirdPersonController : MonoBehaviour {
 
 	public virtual void Rebirth ()
 	{
-		bool isTrue = true;
 		shouldMove = true;
 		_characterState = CharacterState.Idle;
 		UILabel healthMeterText;
 		// These death reasons, and drowning, respawn at the nearest Teeter point because the death
 		// spot is not standable; they must match the strings set in deathReason.
-		if (isInWater == isTrue || deathReason == "Into the \nabyss" || deathReason == "Foxhole!" || deathReason == "Slash!" || deathReason == "Grim Outlook!")
+		if (isInWater || deathReason == "Into the \nabyss" || deathReason == "Foxhole!" || deathReason == "Slash!" || deathReason == "Grim Outlook!")
 		{
 			Transform nearestTeeter = GetNearestTeeter();
 			GameObject.FindGameObjectWithTag("Player").transform.position = nearestTeeter.position;
@@ -810,13 +802,13 @@ public class ThirdPersonController : MonoBehaviour {
 	public virtual void OnEnable ()
 	{
 		// Subscribe and unsubscribe in pairs so a disabled player does not show ads.
-		AdMobAndroidManager.interstitialReceivedAdEvent += new Action(this.interstitialReceivedAdEvent);
+		AdMobAndroidManager.interstitialReceivedAdEvent += interstitialReceivedAdEvent;
 
 	}
 
 	public virtual void OnDisable ()
 	{
-		AdMobAndroidManager.interstitialReceivedAdEvent -= new Action(this.interstitialReceivedAdEvent);
+		AdMobAndroidManager.interstitialReceivedAdEvent -= interstitialReceivedAdEvent;
 	}
 
 	public virtual void interstitialReceivedAdEvent ()
@@ -887,12 +879,11 @@ public class ThirdPersonController : MonoBehaviour {
 
 	public virtual IEnumerator PlayerHitByCar ()
 	{
-		bool isTrue = true;
-		if (isInvincible == isTrue)
+		if (isInvincible)
 		yield break;
 		shouldMove = false;
 		_characterState = CharacterState.Death3;
-		yield return new WaitForSeconds((float) 1);
+		yield return new WaitForSeconds(1);
 		// A car hit costs no lives here; lives are checked twice because they can drop to zero
 		// during the get-up wait.
 		if (NumberOfLives > 0)
@@ -907,10 +898,8 @@ public class ThirdPersonController : MonoBehaviour {
 
 	public virtual void PlayerDie1 ()
 	{
-		bool isTrue = true;
-		if (isInvincible == isTrue)
+		if (isInvincible)
 		return;
-		GameObject target = GameObject.Find("Main Camera Target");
 		transform.rotation = Quaternion.Euler(0, 200, 0);
 		StartCoroutine(LoadDeathGUI());
 		shouldMove = false;
@@ -919,10 +908,8 @@ public class ThirdPersonController : MonoBehaviour {
 
 	public virtual void PlayerDie2 ()
 	{
-		bool isTrue = true;
-		if (isInvincible == isTrue)
+		if (isInvincible)
 		return;
-		GameObject target = GameObject.Find("Main Camera Target");
 		StartCoroutine(LoadDeathGUI());
 		shouldMove = false;
 		_characterState = CharacterState.Death2;
@@ -930,10 +917,8 @@ public class ThirdPersonController : MonoBehaviour {
 
 	public virtual void PlayerDie3 ()
 	{
-		bool isTrue = true;
-		if (isInvincible == isTrue)
+		if (isInvincible)
 		return;
-		GameObject target = GameObject.Find("Main Camera Target");
 		StartCoroutine(LoadDeathGUI());
 		shouldMove = false;
 		_characterState = CharacterState.Death3;
@@ -941,10 +926,8 @@ public class ThirdPersonController : MonoBehaviour {
 
 	public virtual void PlayerDieSmash ()
 	{
-		bool isTrue = true;
-		if (isInvincible == isTrue)
+		if (isInvincible)
 		return;
-		GameObject target = GameObject.Find("Main Camera Target");
 		StartCoroutine(LoadDeathGUI());
 		shouldMove = false;
 		_characterState = CharacterState.Death3;
@@ -952,10 +935,8 @@ public class ThirdPersonController : MonoBehaviour {
 
 	public virtual void PlayerDieDrown ()
 	{
-		bool isTrue = true;
-		if (isInvincible == isTrue)
+		if (isInvincible)
 		return;
-		GameObject target = GameObject.Find("Main Camera Target");
 		StartCoroutine(LoadDeathGUI());
 		shouldMove = false;
 		_characterState = CharacterState.Death4;
@@ -990,7 +971,7 @@ public class ThirdPersonController : MonoBehaviour {
 			((CharacterController) GetComponent(typeof(CharacterController))).enabled = false;
 		}
 		// Range with ints excludes the max, so randArea is 1 or 2.
-		int randArea = UnityEngine.Random.Range(1, 3);
+		int randArea = Random.Range(1, 3);
 		if (isUnderwater)
 		{
 			victory1Animation = animation["swimmingVictoryWave"].clip;
@@ -1058,8 +1039,8 @@ public class ThirdPersonController : MonoBehaviour {
 		jumpPoseAnimation = animation["idle"].clip;
 		runAnimation = animation["idle"].clip;
 		_animation.CrossFade(idleAnimation.name);
-		_animation[idleAnimation.name].speed = (float) 1;
-		_animation[jumpPoseAnimation.name].speed = (float) 1;
+		_animation[idleAnimation.name].speed = 1;
+		_animation[jumpPoseAnimation.name].speed = 1;
 		yield return new WaitForSeconds(0.3f);
 		jumpPoseAnimation = animation["jump"].clip;
 		runAnimation = animation["run"].clip;
@@ -1068,7 +1049,6 @@ public class ThirdPersonController : MonoBehaviour {
 	
 	public virtual void Update ()
 	{
-		bool isTrue = true;
 		if (!isControllable)
 		{
 			// kill all inputs if not controllable.
@@ -1079,14 +1059,14 @@ public class ThirdPersonController : MonoBehaviour {
 		position.z = 0;
 		gameObject.transform.position = position;
 		UpdateSmoothedMovementDirection();
-		if (sittingAtTopOfLadder == isTrue)
+		if (sittingAtTopOfLadder)
 		{
-			if (runningFwdButtonPressed == isTrue || runningBwdButtonPressed == isTrue)
+			if (runningFwdButtonPressed || runningBwdButtonPressed)
 			{
 				shouldMove = false;
-				if (runningFwdButtonPressed == isTrue)
+				if (runningFwdButtonPressed)
 				HOTween.To(transform, 0.3f, "localPosition", new Vector3(transform.localPosition.x + 1.5f, transform.localPosition.y + 1, transform.localPosition.z));
-				if (runningBwdButtonPressed == isTrue)
+				if (runningBwdButtonPressed)
 				HOTween.To(transform, 0.3f, "localPosition", new Vector3(transform.localPosition.x - 1.5f, transform.localPosition.y + 1, transform.localPosition.z));
 				StartCoroutine(stopSittingAtLadder());
 				sittingAtTopOfLadder = false;
@@ -1195,7 +1175,7 @@ public class ThirdPersonController : MonoBehaviour {
 				// SpringJump, so a landing in the same second keeps the spring height;
 				// lastSpringJumpTime is whole seconds, so the true wait is between one and two
 				// seconds.
-				if (isSpringJump == isTrue && (Time.time - lastSpringJumpTime > 1))
+				if (isSpringJump && (Time.time - lastSpringJumpTime > 1))
 				{
 					isSpringJump = false;
 					// After a spring jump the base height is set to 2, not back to its value
@@ -1217,7 +1197,6 @@ public class ThirdPersonController : MonoBehaviour {
 	
 	public virtual void OnControllerColliderHit (ControllerColliderHit hit)
 	{
-		bool isTrue = true;
 		// Parenting to a moving platform carries the player with it; only platforms whose clip is
 		// "1" or "3" mark isOnMovingPlatform for Jump to detach.
 		if (hit.gameObject.tag == "MovingPlatform")
@@ -1228,7 +1207,7 @@ public class ThirdPersonController : MonoBehaviour {
 				if (hit.gameObject.animation)
 				{
 					if (hit.gameObject.animation.clip.name == "3" || hit.gameObject.animation.clip.name == "1")
-					isOnMovingPlatform = isTrue;
+					isOnMovingPlatform = true;
 				}
 			}
 		}
