@@ -41,8 +41,7 @@ public class LevelInit : MonoBehaviour {
 			// first path.
 			if (!playerBack) playerBack = thePlayer.Find("Bip01/Bip01 Pelvis/Bip01 Spine/Bip01 Neck/Bip01 R Clavicle/Bip01 R UpperArm/Bip01 R Forearm/Bip01 R Hand");
 			
-			Transform scubaOnBack = null;
-			scubaOnBack = Instantiate(scubaTank, playerBack.transform.position, new Quaternion(0, 90, 0, 0)) as Transform;
+			Transform scubaOnBack = Instantiate(scubaTank, playerBack.position, new Quaternion(0, 90, 0, 0)) as Transform;
 			Vector3 scubaScale = scubaOnBack.localScale;
 			// Unit scale is set before parenting, so the tank takes its final scale from the bone
 			// hierarchy.
@@ -53,8 +52,7 @@ public class LevelInit : MonoBehaviour {
 			scubaOnBack.parent = playerBack;
 			scubaOnBack.localPosition = new Vector3(0.0f, -0.15f, -0.1f);
 			
-			Transform airBubblesEffect = null;
-			airBubblesEffect = Instantiate(airBubbles, playerBack.transform.position, new Quaternion(0, 0, 0, 0)) as Transform;
+			Transform airBubblesEffect = Instantiate(airBubbles, playerBack.position, new Quaternion(0, 0, 0, 0)) as Transform;
 			airBubblesEffect.parent = playerBack;
 			airBubblesEffect.localPosition = new Vector3(-0.8f, 0.0f, 0.0f);
 
@@ -111,7 +109,7 @@ public class LevelInit : MonoBehaviour {
 		
 		// The notification waits half a second after the scene starts.
 		yield return new WaitForSeconds(0.5f);
-		GameObject.Find("GUINotification").SendMessage("ShowNotification2",(object)startText);
+		GameObject.Find("GUINotification").SendMessage("ShowNotification2",startText);
 	}
 	
 	public void DisableFishThrow() {
@@ -119,7 +117,7 @@ public class LevelInit : MonoBehaviour {
 	}
 	
 	public void ThrowFish() {
-		if (fishSkeleton == null) GameObject.Find("GUINotification").SendMessage("ShowNotification2",(object)"You're the bait now!");
+		if (fishSkeleton == null) GameObject.Find("GUINotification").SendMessage("ShowNotification2","You're the bait now!");
 		else {
 			// Throw fish skeleton at near shark
 			Transform player = GameObject.FindGameObjectWithTag("Player").transform;
@@ -137,12 +135,12 @@ public class LevelInit : MonoBehaviour {
 					sharkNearby = true;
 					Debug.Log ("Shark nearby, will distract w/ skeleton fish...");
 					fishClone = Instantiate(fishSkeleton, player.position, new Quaternion(0,0,0,0)) as Transform;    
-				    hitColliders[i].gameObject.SendMessage("FishWasThrown",fishClone.transform.Find("SkeletonFish").transform);
+				    hitColliders[i].gameObject.SendMessage("FishWasThrown",fishClone.Find("SkeletonFish"));
 					player.gameObject.SendMessage("RemoveFish");
-				    GameObject.Find("GUINotification").SendMessage("ShowNotification2",(object)"Fetch!");
+				    GameObject.Find("GUINotification").SendMessage("ShowNotification2","Fetch!");
 				}
 			}
-			if (!sharkNearby) GameObject.Find("GUINotification").SendMessage("ShowNotification2",(object)"No sharks nearby!");
+			if (!sharkNearby) GameObject.Find("GUINotification").SendMessage("ShowNotification2","No sharks nearby!");
 		}
 	}
 	

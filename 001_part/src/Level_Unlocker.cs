@@ -95,10 +95,10 @@ public class Level_Unlocker : MonoBehaviour {
 
 	public void processAchievements() {		
 		string allAchievements = PlayerPrefs.GetString("achievementsEarned");
-		Array theAchieves = new Array();
+		Array theAchieves;
 		// Stored as a comma-joined string. An empty save splits into one empty entry, which is
 		// kept and rejoined.
-		theAchieves = (Array)allAchievements.Split(","[0]);
+		theAchieves = allAchievements.Split(","[0]);
 		theAchieves.Sort();
 		achievementsEarned.Sort();
 		bool exists = false;
@@ -115,8 +115,8 @@ public class Level_Unlocker : MonoBehaviour {
 				
 				// golden joe reward
 				if (RuntimeServices.EqualityOperator(achievementsEarned[i],"A1")) {
-					int crownTally = PlayerPrefs.GetInt("Crowns", 0);
-					PlayerPrefs.SetInt("Crowns", crownTally += 1000);
+					int crowns = PlayerPrefs.GetInt("Crowns", 0);
+					PlayerPrefs.SetInt("Crowns", crowns + 1000);
 				}
 				
 			} else Debug.Log("Did not add dupe: " + achievementsEarned[i]);
@@ -198,17 +198,11 @@ public class Level_Unlocker : MonoBehaviour {
 				hasTriggered = true;
 				string currentLevel = Application.loadedLevelName.Replace("Level","");
 				
-				// get time for analytics
-				int finishTime = (int)Time.time;
-				int inGameTime = finishTime - startTime; 
-				
 				processAchievements();
-				
-				int deathCount = PlayerPrefs.GetInt("DeathsThisLevel",0);
 				
 				// victory sounds
 				if (PlayerPrefs.GetString("PlayerSelection") == "Anyfin") {
-					int randNum = UnityEngine.Random.Range(0,2);
+					int randNum = Random.Range(0,2);
 					if (randNum == 0)
 		       			AudioSource.PlayClipAtPoint(Hit1, new Vector3(0.0f,0.0f,0.0f));
 					else
@@ -242,7 +236,7 @@ public class Level_Unlocker : MonoBehaviour {
 				yield return new WaitForSeconds(2.0f);
 				
 				GameObject guiVictoryScreen = GameObject.Find("GUIVictory");
-				HOTween.To(guiVictoryScreen.transform, 0.5f, new TweenParms().Prop("localPosition", new Vector3(0, 0, 0)).UpdateType(UpdateType.FixedUpdate).Ease(Holoville.HOTween.EaseType.EaseOutCirc));
+				HOTween.To(guiVictoryScreen.transform, 0.5f, new TweenParms().Prop("localPosition", new Vector3(0, 0, 0)).UpdateType(UpdateType.FixedUpdate).Ease(EaseType.EaseOutCirc));
 				guiVictoryScreen.active = true;
 
 				screenIsDisplayed = true;
