@@ -14,7 +14,7 @@ public class GrimmyPrisonBossAI : MonoBehaviour {
 	/// <summary>
 	/// Spawn position. The player's side is measured from here, not from where the boss is now.
 	/// </summary>
-	Vector3 InitialTransform;
+	Vector3 InitialPosition;
 	bool HasHitBlock = false;
 	string LastDirectionOfPlayer = string.Empty;
 	string CurrentDirectionOfPlayer = "left";
@@ -24,7 +24,7 @@ public class GrimmyPrisonBossAI : MonoBehaviour {
 
 	// Use this for initialization
 	public void Start () {
-		InitialTransform = transform.position;
+		InitialPosition = transform.position;
 		if (isUnderwaterShark && rigidbody) rigidbody.useGravity = false;
 	}
 
@@ -57,8 +57,7 @@ public class GrimmyPrisonBossAI : MonoBehaviour {
 		float dist = Vector3.Distance(target.position, transform.position);
 		// Only the x offset decides direction. At exactly 0 the first branch wins, so the
 		// direction reads "left".
-		float distX = target.position.x - InitialTransform.x;
-		float distY = target.position.y - InitialTransform.y;
+		float distX = target.position.x - InitialPosition.x;
 
 		if (distX >= 0) {
 			LastDirectionOfPlayer = CurrentDirectionOfPlayer;

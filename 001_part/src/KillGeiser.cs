@@ -17,26 +17,26 @@ public class KillGeiser : MonoBehaviour {
 	}
 
 	public void StopGeiser() {
-		Transform geiser = this.transform.parent.gameObject.transform.Find("Geiser");
+		Transform geiser = transform.parent.Find("Geiser");
 		// Switching off stops the particle loop without clearing live particles. The collider
 		// becomes a trigger so it no longer blocks, and the damaging EnemyGeiser child is hidden.
 		if (isGeiserActive == true) {
 			geiser.particleSystem.loop = false;
 			geiser.collider.isTrigger = true;
-			geiser.transform.Find("EnemyGeiser").active = false;
+			geiser.Find("EnemyGeiser").active = false;
 			isGeiserActive = false;
 		} else {
 			geiser.particleSystem.loop = true;
 			geiser.particleSystem.Play();
 			geiser.collider.isTrigger = false;
-			geiser.transform.Find("EnemyGeiser").active = true;
+			geiser.Find("EnemyGeiser").active = true;
 			isGeiserActive = true;
 		}
 	}
 	
 	public void OnTriggerEnter() {
 		// Its own sibling, as StopGeiser uses.
-		GameObject geiser = this.transform.parent.Find("Geiser").gameObject;
+		GameObject geiser = transform.parent.Find("Geiser").gameObject;
 		geiser.particleSystem.loop = false;
 		geiser.collider.isTrigger = true;
 		geiser.transform.Find("EnemyGeiser").active = false;

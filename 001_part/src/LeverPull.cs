@@ -8,10 +8,10 @@ public class LeverPull : MonoBehaviour {
 	public IEnumerator OnTriggerEnter(Collider other) {
 		Debug.Log("Lever pulled");
 		if (other.tag == "Player") {
-			(transform.Find("LeverArm")).gameObject.animation.Play();
+			transform.Find("LeverArm").gameObject.animation.Play();
 			targetGC.animation.Play();
 			yield return new WaitForSeconds(1.0f);
-			(transform.Find("LeverArm")).gameObject.animation.enabled = false;
+			transform.Find("LeverArm").gameObject.animation.enabled = false;
 		}
 	}
 }
