@@ -250,8 +250,7 @@ public class StoreManager : MonoBehaviour {
 			Debug.Log("Consuming " + purchase.productId);
 			prodIds.Add( purchase.productId );
 		}
-		string[] con = prodIds.ToArray();
-		GoogleIAB.consumeProducts(con);
+		GoogleIAB.consumeProducts(prodIds.ToArray());
 	
 		
 

@@ -45,8 +45,6 @@ public class UnlockChapterButtons : MonoBehaviour {
 	}
 	
 	void OnClick(){
-				GameObject dialogGUI = GameObject.Find("DialogGUI");
-		
 		if(chapterNumber == 2){
 			GoogleIAB.init("YOUR_GOOGLE_PLAY_PUBLIC_KEY");
 			GoogleIAB.purchaseProduct("unlockchapter2");
