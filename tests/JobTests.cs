@@ -17,7 +17,7 @@ public class JobTests : Play
 	}
 
 	[Fact]
-	public void J1_LevelStartNamesTheLevelAndSetsSound ()
+	public void LevelStartNamesTheLevelAndSetsSound ()
 	{
 		PlayerPrefs.SetString("checkbox_MusicCheckbox", "False");
 		PlayerPrefs.SetInt("DeathsSinceVictory", 2);
@@ -30,7 +30,7 @@ public class JobTests : Play
 	}
 
 	[Fact]
-	public void J2_RunsRightAndJumps ()
+	public void RunsRightAndJumps ()
 	{
 		Scene.Build("Level13");
 		Run("Player StartMovingRight", "wait 1");
@@ -47,7 +47,7 @@ public class JobTests : Play
 	}
 
 	[Fact]
-	public void J3_LadderClimbsAndRestoresTheClipsAndGravity ()
+	public void LadderClimbsAndRestoresTheClipsAndGravity ()
 	{
 		Scene.Build("Level13");
 		Run("Ladder OnTriggerEnter Player");
@@ -65,7 +65,7 @@ public class JobTests : Play
 	}
 
 	[Fact]
-	public void J4_SwimsThenTeeters ()
+	public void SwimsThenTeeters ()
 	{
 		Scene.Build("Level13");
 		Run("Player StartSwimming", "Player StartTeetering", "wait 0.1");
@@ -84,7 +84,7 @@ public class JobTests : Play
 	}
 
 	[Fact]
-	public void J5_InjuryCostsLivesAndWarnsAtTheLast ()
+	public void InjuryCostsLivesAndWarnsAtTheLast ()
 	{
 		Scene.Build("Level13");
 		Run("Player Injury 1");
@@ -98,7 +98,7 @@ public class JobTests : Play
 	}
 
 	[Fact]
-	public void J6_DeathShowsTheDeathScreenAndRebirthContinues ()
+	public void DeathShowsTheDeathScreenAndRebirthContinues ()
 	{
 		PlayerPrefs.SetInt("deathsSinceInterstitial", 9);
 		Scene.Build("Level13");
@@ -129,7 +129,7 @@ public class JobTests : Play
 	}
 
 	[Fact]
-	public void J7_InfiniteRunCountsFifteenFeetASecond ()
+	public void InfiniteRunCountsFifteenFeetASecond ()
 	{
 		Scene.Build("InfiniteRun");
 		Run("touch Move", "wait 2");
@@ -138,7 +138,7 @@ public class JobTests : Play
 	}
 
 	[Fact]
-	public void J8_SharkBaitDistractsANearShark ()
+	public void SharkBaitDistractsANearShark ()
 	{
 		Scene.Build("Level40");
 		Run("Player AddFish");
@@ -158,7 +158,7 @@ public class JobTests : Play
 	}
 
 	[Fact]
-	public void J9_PlatformsCarryAndCratesArePushed ()
+	public void PlatformsCarryAndCratesArePushed ()
 	{
 		Scene.Build("Level13");
 		Run("Player OnControllerColliderHit MovingPlatform");
@@ -170,7 +170,7 @@ public class JobTests : Play
 	}
 
 	[Fact]
-	public void J10_LevelCompleteShowsTheVictoryAndTalliesCrowns ()
+	public void LevelCompleteShowsTheVictoryAndTalliesCrowns ()
 	{
 		Scene.Build("Level12");
 		Assert.Equal("80 Total", Text("CrownScoreTotal"));
@@ -191,7 +191,7 @@ public class JobTests : Play
 	}
 
 	[Fact]
-	public void J11_NextLevelAndLevelSelection ()
+	public void NextLevelAndLevelSelection ()
 	{
 		Scene.Build("Level13");
 		Run("LevelComplete GoToNextLevel");
@@ -202,7 +202,7 @@ public class JobTests : Play
 	}
 
 	[Fact]
-	public void J12_KeyIsPickedUpOnce ()
+	public void KeyIsPickedUpOnce ()
 	{
 		Scene.Build("Level13");
 		UnityEngine.Object.Instantiate(Find("Key"), new Vector3(20, 1, 0), Quaternion.identity);
@@ -219,7 +219,7 @@ public class JobTests : Play
 	}
 
 	[Fact]
-	public void J13_GeysersAlternateAndTheTriggerStopsItsOwn ()
+	public void GeysersAlternateAndTheTriggerStopsItsOwn ()
 	{
 		Scene.Build("Level13");
 		Transform geiser = Find("Geyser").transform.Find("Geiser");
@@ -239,7 +239,7 @@ public class JobTests : Play
 	}
 
 	[Fact]
-	public void J14_LeverMovesItsArmAndTarget ()
+	public void LeverMovesItsArmAndTarget ()
 	{
 		Scene.Build("Level13");
 		Run("Lever OnTriggerEnter Player");
@@ -250,7 +250,7 @@ public class JobTests : Play
 	}
 
 	[Fact]
-	public void J15_LionPlaysEachAnimationOnce ()
+	public void LionPlaysEachAnimationOnce ()
 	{
 		Scene.Build("Level13");
 		Animation lion = Find("Lions/Lion").animation;
@@ -265,7 +265,7 @@ public class JobTests : Play
 	}
 
 	[Fact]
-	public void J16_SharkChasesThePlayerUntilDisabled ()
+	public void SharkChasesThePlayerUntilDisabled ()
 	{
 		Scene.Build("Level13");
 		Run("SharkAI EnableAI", "wait 0.1");
@@ -279,7 +279,7 @@ public class JobTests : Play
 	}
 
 	[Fact]
-	public void J17_StoreOpensOverAPausedGameAndCloses ()
+	public void StoreOpensOverAPausedGameAndCloses ()
 	{
 		PlayerPrefs.SetInt("Inventory_CrownMagnet", 5);
 		Scene.Build("Level13");
@@ -305,7 +305,7 @@ public class JobTests : Play
 	}
 
 	[Fact]
-	public void J18_BuyingAPowerupSpendsCrowns ()
+	public void BuyingAPowerupSpendsCrowns ()
 	{
 		PlayerPrefs.SetInt("Crowns", 600);
 		Scene.Build("Level13");
@@ -320,7 +320,7 @@ public class JobTests : Play
 	}
 
 	[Fact]
-	public void J19_UsingAPowerupAppliesItAndClosesTheStore ()
+	public void UsingAPowerupAppliesItAndClosesTheStore ()
 	{
 		Scene.Build("Level13");
 		Run("Powerups OnClick", "ExtraLife OnClick", "wait 0.6");
@@ -331,7 +331,7 @@ public class JobTests : Play
 	}
 
 	[Fact]
-	public void J20_PurchasesFailUnpaidAndPaySuccessfully ()
+	public void PurchasesFailUnpaidAndPaySuccessfully ()
 	{
 		Scene.Build("Level13");
 		Run("Buy_cr500 OnClick");
@@ -344,7 +344,7 @@ public class JobTests : Play
 	}
 
 	[Fact]
-	public void J21_WorldSelectionHidesOwnedChaptersAndAnswersAlerts ()
+	public void WorldSelectionHidesOwnedChaptersAndAnswersAlerts ()
 	{
 		PlayerPrefs.SetInt("LevelObtained", 13);
 		Scene.Build("WorldSelection");
@@ -359,7 +359,7 @@ public class JobTests : Play
 	}
 
 	[Fact]
-	public void J22_SuspendingTheAppPausesTheGame ()
+	public void SuspendingTheAppPausesTheGame ()
 	{
 		Scene.Build("Level13");
 		Run("Init OnApplicationPause true");
