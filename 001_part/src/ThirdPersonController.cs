@@ -1284,8 +1284,4 @@ public class ThirdPersonController : MonoBehaviour {
 	{
 		gameObject.tag = "Player";
 	}
-
-	public virtual void Main ()
-	{
-	}
 }
